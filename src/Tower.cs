@@ -1,0 +1,131 @@
+using UnityEngine;
+
+public class Tower : MonoBehaviour
+{
+    /// <summary>
+    /// Shared by every tower, so scans from different towers overwrite each other; only entries
+    /// below the returned count are valid.
+    /// </summary>
+    private static Collider2D[] colliders = new Collider2D[128];
+
+    public enum ProjectilePattern
+    {
+        Line,
+        Circle,
+        Cardinal,
+        Cone
+    }
+
+    public Player Owner;
+
+    public string Location;
+
+    public ProjectilePattern Pattern;
+
+    public float ProjectileSpeed;
+
+    public float ShootFrequency;
+
+    public float Radius;
+
+    public GameObject projectilePrefab;
+
+    public const int NUM_CARDINAL_PROJECTILES = 8;
+
+    public const int NUM_CIRCLE_PROJECTILES = 32;
+
+    private float timer = 0f;
+
+    private void Update()
+    {
+        timer += Time.deltaTime;
+        // The timer resets to zero instead of subtracting ShootFrequency, so the leftover time is
+        // dropped and the real interval runs slightly longer than ShootFrequency.
+        if (timer >= ShootFrequency)
+        {
+            Shoot();
+            timer = 0f;
+        }
+    }
+
+    private void Shoot()
+    {
+        switch (Pattern)
+        {
+        case ProjectilePattern.Line:
+        case ProjectilePattern.Cone:
+        {
+            // Fills at most 64 colliders from layer mask 64, which only selects layer 6; other
+            // layers are never found.
+            int num = Physics2D.OverlapCircleNonAlloc(base.transform.position, Radius, colliders, 64);
+            if (num == 0)
+            {
+                // No projectile is spawned when nothing is in range.
+                break;
+            }
+            Projectile component3 = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+            component3.Owner = Owner;
+            component3.Speed = ProjectileSpeed;
+            // Starts as the first hit, so if no hit is tagged Monster the shot still aims at that
+            // first collider.
+            GameObject gameObject2 = colliders[0].gameObject;
+            float num2 = float.MaxValue;
+            for (int j = 0; j < num; j++)
+            {
+                Collider2D collider2D = colliders[j];
+                if (!(collider2D == null) && collider2D.gameObject.CompareTag("Monster"))
+                {
+                    float num3 = Vector2.Distance(collider2D.transform.position, base.transform.position);
+                    if (num3 < num2)
+                    {
+                        num2 = num3;
+                        gameObject2 = collider2D.gameObject;
+                    }
+                }
+            }
+            // For a target exactly on the tower the normalized vector is zero and the projectile
+            // has no direction.
+            component3.Direction = (gameObject2.transform.position - base.transform.position).normalized;
+            if (Pattern == ProjectilePattern.Cone)
+            {
+                Projectile component4 = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                component4.Speed = ProjectileSpeed;
+                component4.Owner = Owner;
+                // Side shots subtract a unit vector rotated 20 degrees off up from the aim
+                // direction, so their angle depends on the aim, and the result is not normalized.
+                component4.Direction = component3.Direction - Quaternion.AngleAxis(-20f, Vector3.forward) * Vector3.up;
+                Projectile component5 = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                component5.Speed = ProjectileSpeed;
+                component5.Owner = Owner;
+                component5.Direction = component3.Direction - Quaternion.AngleAxis(20f, Vector3.forward) * Vector3.up;
+            }
+            break;
+        }
+        case ProjectilePattern.Cardinal:
+        {
+            // Eight shots 45 degrees apart, starting straight up: 0, 45, 90 and so on up to 315.
+            for (int k = 0; k < 8; k++)
+            {
+                Projectile component2 = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                component2.Speed = ProjectileSpeed;
+                component2.Owner = Owner;
+                component2.Direction = Quaternion.AngleAxis(360f * k / 8f, Vector3.forward) * Vector3.up;
+            }
+            break;
+        }
+        case ProjectilePattern.Circle:
+        {
+            // Thirty-two shots 11.25 degrees apart, so 360 * i / 32 gives 0, 11.25, 22.5 and so
+            // on.
+            for (int i = 0; i < 32; i++)
+            {
+                Projectile component = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                component.Speed = ProjectileSpeed;
+                component.Owner = Owner;
+                component.Direction = Quaternion.AngleAxis(360f * i / 32f, Vector3.forward) * Vector3.up;
+            }
+            break;
+        }
+        }
+    }
+}
