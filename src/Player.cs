@@ -1,0 +1,8 @@
+public class Player
+{
+    public string Username;
+
+    public int Gold;
+
+    public bool Active;
+}
