@@ -91,13 +91,12 @@ public class Tower : MonoBehaviour
                 Projectile component4 = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
                 component4.Speed = ProjectileSpeed;
                 component4.Owner = Owner;
-                // Side shots subtract a unit vector rotated 20 degrees off up from the aim
-                // direction, so their angle depends on the aim, and the result is not normalized.
-                component4.Direction = component3.Direction - Quaternion.AngleAxis(-20f, Vector3.forward) * Vector3.up;
+                // Side shots are the aim direction turned 20 degrees each way, forming a cone.
+                component4.Direction = Quaternion.AngleAxis(-20f, Vector3.forward) * component3.Direction;
                 Projectile component5 = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
                 component5.Speed = ProjectileSpeed;
                 component5.Owner = Owner;
-                component5.Direction = component3.Direction - Quaternion.AngleAxis(20f, Vector3.forward) * Vector3.up;
+                component5.Direction = Quaternion.AngleAxis(20f, Vector3.forward) * component3.Direction;
             }
             break;
         }

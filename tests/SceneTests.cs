@@ -79,7 +79,10 @@ public class SceneTests
         }
         Assert.Equal(new[] { 1, 32, 8, 3 }, shots);
         Assert.Equal(0, twitchClient.Game.buildLocations[5].GetChild(0).childCount);
-        // The Line shot has flown three seconds at speed 2.
+        // The Line shot has flown three seconds at speed 2; the Cone's sides lie 20 degrees off its aim.
         Assert.Equal(6, Vector2.Distance(tower.GetChild(0).position, tower.position), 3);
+        var cone = Enumerable.Range(41, 3).Select(i => tower.GetChild(i).GetComponent<Projectile>()).ToArray();
+        Assert.Equal(new[] { 45.0, 25, 65 }, cone.Select(p => Math.Round(Math.Atan2(p.Direction.y, p.Direction.x) * 180 / Math.PI, 3)));
+        Assert.All(cone, p => Assert.Equal(2, p.Speed * Vector2.Distance(p.Direction, default), 3));
     }
 }
