@@ -61,7 +61,7 @@ public class TwitchClient : MonoBehaviour
 
     private void Client_OnIncorrectLogin(object sender, TwitchLib.Client.Events.OnIncorrectLoginArgs e)
     {
-        AddErrorMessage($"Invalid Login.");
+        AddErrorMessage("Invalid Login.");
     }
 
     private void Game_OnError(Game game, string username, Game.Error error, string msg)
@@ -115,7 +115,7 @@ public class TwitchClient : MonoBehaviour
         string username = e.Command.ChatMessage.Username;
         Debug.Log($"Cmd Received: {cmd}");
 
-        switch (cmd.ToLower())
+        switch (cmd)
         {
             case Commands.Join:
             {
@@ -124,10 +124,10 @@ public class TwitchClient : MonoBehaviour
                 // successful join.
                 if (!Game.AddPlayer(username)) return;
 
-                Debug.Log($"Active Players:");
+                Debug.Log("Active Players:");
                 foreach (var activePlayer in Game.ActivePlayers)
                 {
-                    Debug.Log($"{activePlayer.Username}");
+                    Debug.Log(activePlayer.Username);
                 }
                 break;
             }
