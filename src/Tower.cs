@@ -57,46 +57,46 @@ public class Tower : MonoBehaviour
         {
             // Fills at most 64 colliders from layer mask 64, which only selects layer 6; other
             // layers are never found.
-            int num = Physics2D.OverlapCircleNonAlloc(base.transform.position, Radius, colliders, 64);
-            if (num == 0)
+            int hitCount = Physics2D.OverlapCircleNonAlloc(base.transform.position, Radius, colliders, 64);
+            if (hitCount == 0)
             {
                 // No projectile is spawned when nothing is in range.
                 break;
             }
-            Projectile component3 = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
-            component3.Owner = Owner;
-            component3.Speed = ProjectileSpeed;
+            Projectile shot = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+            shot.Owner = Owner;
+            shot.Speed = ProjectileSpeed;
             // Starts as the first hit, so if no hit is tagged Monster the shot still aims at that
             // first collider.
-            GameObject gameObject2 = colliders[0].gameObject;
-            float num2 = float.MaxValue;
-            for (int j = 0; j < num; j++)
+            GameObject target = colliders[0].gameObject;
+            float closestDistance = float.MaxValue;
+            for (int j = 0; j < hitCount; j++)
             {
                 Collider2D collider2D = colliders[j];
                 if (!(collider2D == null) && collider2D.gameObject.CompareTag("Monster"))
                 {
-                    float num3 = Vector2.Distance(collider2D.transform.position, base.transform.position);
-                    if (num3 < num2)
+                    float distance = Vector2.Distance(collider2D.transform.position, base.transform.position);
+                    if (distance < closestDistance)
                     {
-                        num2 = num3;
-                        gameObject2 = collider2D.gameObject;
+                        closestDistance = distance;
+                        target = collider2D.gameObject;
                     }
                 }
             }
             // For a target exactly on the tower the normalized vector is zero and the projectile
             // has no direction.
-            component3.Direction = (gameObject2.transform.position - base.transform.position).normalized;
+            shot.Direction = (target.transform.position - base.transform.position).normalized;
             if (Pattern == ProjectilePattern.Cone)
             {
-                Projectile component4 = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
-                component4.Speed = ProjectileSpeed;
-                component4.Owner = Owner;
+                Projectile rightShot = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                rightShot.Speed = ProjectileSpeed;
+                rightShot.Owner = Owner;
                 // Side shots are the aim direction turned 20 degrees each way, forming a cone.
-                component4.Direction = Quaternion.AngleAxis(-20f, Vector3.forward) * component3.Direction;
-                Projectile component5 = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
-                component5.Speed = ProjectileSpeed;
-                component5.Owner = Owner;
-                component5.Direction = Quaternion.AngleAxis(20f, Vector3.forward) * component3.Direction;
+                rightShot.Direction = Quaternion.AngleAxis(-20f, Vector3.forward) * shot.Direction;
+                Projectile leftShot = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                leftShot.Speed = ProjectileSpeed;
+                leftShot.Owner = Owner;
+                leftShot.Direction = Quaternion.AngleAxis(20f, Vector3.forward) * shot.Direction;
             }
             break;
         }
@@ -105,10 +105,10 @@ public class Tower : MonoBehaviour
             // Eight shots 45 degrees apart, starting straight up: 0, 45, 90 and so on up to 315.
             for (int k = 0; k < 8; k++)
             {
-                Projectile component2 = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
-                component2.Speed = ProjectileSpeed;
-                component2.Owner = Owner;
-                component2.Direction = Quaternion.AngleAxis(360f * k / 8f, Vector3.forward) * Vector3.up;
+                Projectile shot = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                shot.Speed = ProjectileSpeed;
+                shot.Owner = Owner;
+                shot.Direction = Quaternion.AngleAxis(360f * k / 8f, Vector3.forward) * Vector3.up;
             }
             break;
         }
@@ -118,10 +118,10 @@ public class Tower : MonoBehaviour
             // on.
             for (int i = 0; i < 32; i++)
             {
-                Projectile component = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
-                component.Speed = ProjectileSpeed;
-                component.Owner = Owner;
-                component.Direction = Quaternion.AngleAxis(360f * i / 32f, Vector3.forward) * Vector3.up;
+                Projectile shot = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                shot.Speed = ProjectileSpeed;
+                shot.Owner = Owner;
+                shot.Direction = Quaternion.AngleAxis(360f * i / 32f, Vector3.forward) * Vector3.up;
             }
             break;
         }
