@@ -57,13 +57,13 @@ public class Tower : MonoBehaviour
         {
             // Fills at most 64 colliders from layer mask 64, which only selects layer 6; other
             // layers are never found.
-            int hitCount = Physics2D.OverlapCircleNonAlloc(base.transform.position, Radius, colliders, 64);
+            int hitCount = Physics2D.OverlapCircleNonAlloc(transform.position, Radius, colliders, 64);
             if (hitCount == 0)
             {
                 // No projectile is spawned when nothing is in range.
                 break;
             }
-            Projectile shot = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+            Projectile shot = Instantiate(projectilePrefab, transform).GetComponent<Projectile>();
             shot.Owner = Owner;
             shot.Speed = ProjectileSpeed;
             // Starts as the first hit, so if no hit is tagged Monster the shot still aims at that
@@ -73,9 +73,9 @@ public class Tower : MonoBehaviour
             for (int j = 0; j < hitCount; j++)
             {
                 Collider2D collider2D = colliders[j];
-                if (!(collider2D == null) && collider2D.gameObject.CompareTag("Monster"))
+                if (collider2D != null && collider2D.gameObject.CompareTag("Monster"))
                 {
-                    float distance = Vector2.Distance(collider2D.transform.position, base.transform.position);
+                    float distance = Vector2.Distance(collider2D.transform.position, transform.position);
                     if (distance < closestDistance)
                     {
                         closestDistance = distance;
@@ -85,15 +85,15 @@ public class Tower : MonoBehaviour
             }
             // For a target exactly on the tower the normalized vector is zero and the projectile
             // has no direction.
-            shot.Direction = (target.transform.position - base.transform.position).normalized;
+            shot.Direction = (target.transform.position - transform.position).normalized;
             if (Pattern == ProjectilePattern.Cone)
             {
-                Projectile rightShot = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                Projectile rightShot = Instantiate(projectilePrefab, transform).GetComponent<Projectile>();
                 rightShot.Speed = ProjectileSpeed;
                 rightShot.Owner = Owner;
                 // Side shots are the aim direction turned 20 degrees each way, forming a cone.
                 rightShot.Direction = Quaternion.AngleAxis(-20f, Vector3.forward) * shot.Direction;
-                Projectile leftShot = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                Projectile leftShot = Instantiate(projectilePrefab, transform).GetComponent<Projectile>();
                 leftShot.Speed = ProjectileSpeed;
                 leftShot.Owner = Owner;
                 leftShot.Direction = Quaternion.AngleAxis(20f, Vector3.forward) * shot.Direction;
@@ -103,12 +103,12 @@ public class Tower : MonoBehaviour
         case ProjectilePattern.Cardinal:
         {
             // Eight shots 45 degrees apart, starting straight up: 0, 45, 90 and so on up to 315.
-            for (int k = 0; k < 8; k++)
+            for (int k = 0; k < NUM_CARDINAL_PROJECTILES; k++)
             {
-                Projectile shot = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                Projectile shot = Instantiate(projectilePrefab, transform).GetComponent<Projectile>();
                 shot.Speed = ProjectileSpeed;
                 shot.Owner = Owner;
-                shot.Direction = Quaternion.AngleAxis(360f * k / 8f, Vector3.forward) * Vector3.up;
+                shot.Direction = Quaternion.AngleAxis(360f * k / NUM_CARDINAL_PROJECTILES, Vector3.forward) * Vector3.up;
             }
             break;
         }
@@ -116,12 +116,12 @@ public class Tower : MonoBehaviour
         {
             // Thirty-two shots 11.25 degrees apart, so 360 * i / 32 gives 0, 11.25, 22.5 and so
             // on.
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < NUM_CIRCLE_PROJECTILES; i++)
             {
-                Projectile shot = Object.Instantiate(projectilePrefab, base.transform).GetComponent<Projectile>();
+                Projectile shot = Instantiate(projectilePrefab, transform).GetComponent<Projectile>();
                 shot.Speed = ProjectileSpeed;
                 shot.Owner = Owner;
-                shot.Direction = Quaternion.AngleAxis(360f * i / 32f, Vector3.forward) * Vector3.up;
+                shot.Direction = Quaternion.AngleAxis(360f * i / NUM_CIRCLE_PROJECTILES, Vector3.forward) * Vector3.up;
             }
             break;
         }
